@@ -22,6 +22,16 @@ namespace Experiment_626
         None
     }
 
+    /// <summary>
+    /// The sounds ScreenManager.PlayEffectSound takes: 0 win, 1 lose, 2 collide.
+    /// </summary>
+    public enum soundEffect
+    {
+        Win = 0,
+        Lose = 1,
+        Collide = 2
+    }
+
     public enum GameButtonState
     {
         Normal = 0,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -83,7 +82,7 @@ namespace Experiment_626.GameScreens
             ScreenManager.CurrentScreen.ResetPassive();
             ScreenManager.CheckLockedStages();
             ScreenManager.RestoreBGMVolume();
-            ScreenManager.PlayBGM();
+            if (ScreenManager.onBGM) ScreenManager.PlayBGM();
             ScreenManager.SpecialScreenState = SpecialScreen.Menu;
         }
 
@@ -91,7 +90,7 @@ namespace Experiment_626.GameScreens
         {
             ScreenManager.CurrentScreen.ResetActive();
             ScreenManager.RestoreBGMVolume();
-            // Play Again resumes music only if music is switched on. Main Menu always plays it.
+            // Play Again, like Main Menu, resumes music only if music is switched on.
             if (ScreenManager.onBGM) ScreenManager.PlayBGM();
             ScreenManager.SpecialScreenState = SpecialScreen.None;
         }

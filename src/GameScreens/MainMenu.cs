@@ -132,6 +132,7 @@ namespace Experiment_626.GameScreens
                 ScreenManager.SpecialScreenState = SpecialScreen.None;
                 ScreenManager.StopBGM();
                 if (ScreenManager.onBGM) ScreenManager.PlayBGM();
+                ScreenManager.Player1.CurrentLevel = ScreenManager.Player1.LevelCompleted;
                 ScreenManager.moveToScreen("Stage " + ScreenManager.Player1.LevelCompleted);
             }
         }

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Experiment_626.ScreenManaging;
 using Experiment_626.Toolkit;
 using Experiment_626.PlayObjects;
 
-using FarseerPhysics.DebugView;
-using FarseerPhysics.Controllers;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Dynamics.Joints;
@@ -19,7 +16,6 @@ using FarseerPhysics.Factories;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Common;
 using FarseerPhysics.Collision;
-using FarseerPhysics.Common.Decomposition;
 
 namespace Experiment_626.GameScreens
 {

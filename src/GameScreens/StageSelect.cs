@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Experiment_626.GameComponents;
 using Experiment_626.ScreenManaging;
-using Framework;
 using FarseerPhysics.Dynamics;
 
 namespace Experiment_626.GameScreens

@@ -152,10 +152,15 @@ namespace Experiment_626.GameScreens
             ScreenManager.Player1.PlayerScore += ScreenManager.Player1.TempScore;
             ScreenManager.RestoreBGMVolume();
             if (ScreenManager.onBGM) ScreenManager.PlayBGM();
-            // Reads nextScreenName before SpecialScreenState is cleared and after ResetPassive;
-            // the current screen supplies the destination.
-            ScreenManager.moveToScreen(ScreenManager.CurrentScreen.nextScreenName);
+            // A stage won before did not advance CurrentLevel in DoWin, so it is advanced here to
+            // the stage that opens next.
+            if (ScreenManager.Player1.CurrentLevel != ScreenManager.Player1.LevelCompleted)
+                ScreenManager.Player1.CurrentLevel++;
+            // Reads nextScreenName after ResetPassive; the current screen supplies the
+            // destination. SpecialScreenState is cleared first, so a destination that is no stage
+            // can open the menu.
             ScreenManager.SpecialScreenState = SpecialScreen.None;
+            ScreenManager.moveToScreen(ScreenManager.CurrentScreen.nextScreenName);
         }
 
         public override void Update(GameTime gameTime)

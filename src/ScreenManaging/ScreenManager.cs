@@ -8,9 +8,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Experiment_626.GameComponents;
 using Experiment_626.GameScreens;
-using Experiment_626.Levels;
 using Experiment_626.PlayObjects;
-using FarseerPhysics.DebugViews;
 
 namespace Experiment_626.ScreenManaging
 {
@@ -516,14 +514,19 @@ namespace Experiment_626.ScreenManaging
 
         public void moveToScreen( string screenName )
         {
+            bool found = false;
             for ( int i = 0; i < gameScrns.Count; i++ )
             {
-                // Every screen whose name matches, ignoring case, is reset. No match does nothing.
+                // Every screen whose name matches, ignoring case, is reset. No match, such as Stage
+                // 11's next screen "Menu", opens the main menu.
                 if ( gameScrns[i].screenName.Equals( screenName, System.StringComparison.CurrentCultureIgnoreCase ) )
                 {
                     gameScrns[i].ResetActive();
+                    found = true;
                 }
             }
+            if ( !found )
+                specialScreen = SpecialScreen.Menu;
         }
 
         public void disposeScreen( GameScreen screen )
