@@ -78,22 +78,17 @@ namespace Experiment_626.Tests
         public void ToggleBgmStopsAndStartsTheMusicInTheMenuAndThePauseScreen()
         {
             Play play = new Play();
-            play.Press(Keys.Down);
-            play.Press(Keys.Down);
+            MainMenu menu = play.Menu<MainMenu>(SpecialScreen.Menu);
 
-            play.Press(Keys.Enter);
+            play.Choose(menu, 3);
             Assert.Equal(SoundState.Stopped, Music(play));
-            play.Press(Keys.Enter);
+            play.Choose(menu, 3);
             Assert.Equal(SoundState.Playing, Music(play));
 
-            play.Press(Keys.Up);
-            play.Press(Keys.Up);
-            play.Press(Keys.Enter);
+            play.Choose(menu, 1);
             play.Press(Keys.Escape);
             Assert.Equal(SpecialScreen.Pause, play.Manager.SpecialScreenState);
-            play.Press(Keys.Down);
-            play.Press(Keys.Down);
-            play.Press(Keys.Enter);
+            play.Choose(play.Menu<TopScreen>(SpecialScreen.Pause), 2);
             Assert.Equal(SoundState.Stopped, Music(play));
         }
 

@@ -162,6 +162,26 @@ namespace Experiment_626.Tests
         }
 
         /// <summary>
+        /// Moves the screen's highlight down to the button and confirms it.
+        /// </summary>
+        public void Choose(TopScreen screen, int button)
+        {
+            while (screen.buttonIndex != button)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+        }
+
+        /// <summary>
+        /// Slides the cone to the far side from the newest scoop until it lands on the floor.
+        /// </summary>
+        public void LoseByTheFloor(GameScreen stage)
+        {
+            Keys away = Field<List<Scoop>>(stage, "scoops").Last().scoopBody.Position.X < Toolkit.ConvertUnits.ToSimUnits(960f) ? Keys.D : Keys.A;
+            Frames(1000, () => new[] { away }, Ended);
+            Xunit.Assert.Equal(SpecialScreen.Lose, Manager.SpecialScreenState);
+        }
+
+        /// <summary>
         /// Plays a stage that drops one scoop at a time to its win.
         /// </summary>
         public void Win(int stage)
