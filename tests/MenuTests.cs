@@ -53,6 +53,8 @@ namespace Experiment_626.Tests
 
             play.Click(Buttons(play)[2].ButtonPosition + new Microsoft.Xna.Framework.Vector2(10, 10));
             Assert.Equal(SpecialScreen.StageSelect, play.Manager.SpecialScreenState);
+            play.Press(Keys.Escape);
+            Assert.Equal(1, menu.buttonIndex);
         }
 
         [Fact]
@@ -118,6 +120,17 @@ namespace Experiment_626.Tests
             Assert.Equal(SpecialScreen.None, play.Manager.SpecialScreenState);
             Assert.True(play.Stage(3).isActive);
             Assert.Equal(3, play.Manager.Player1.CurrentLevel);
+        }
+
+        [Fact]
+        public void NewGameOverASaveLeavesTheHighlightOnResumeGame()
+        {
+            Play play = new Play(Play.Save(3, 500, 700, 0));
+            MainMenu menu = play.Menu<MainMenu>(SpecialScreen.Menu);
+            play.Choose(menu, 1);
+            play.Press(Keys.Escape);
+            play.Choose(play.Menu<TopScreen>(SpecialScreen.Pause), 3);
+            Assert.Equal(0, menu.buttonIndex);
         }
     }
 }

@@ -97,8 +97,8 @@ namespace Experiment_626.GameScreens
             buttons[buttonIndex].BtnState = GameButtonState.Normal;
             // Resets the highlight so the menu shows the same entry as in the constructor's rule
             // when it is shown again.
-            if (ScreenManager.resumable) buttonIndex = 1;
-            else buttonIndex = 0;
+            if (ScreenManager.resumable) buttonIndex = 0;
+            else buttonIndex = 1;
             buttons[buttonIndex].BtnState = GameButtonState.MouseOver;
 
             Player pl = new Player();
@@ -140,8 +140,8 @@ namespace Experiment_626.GameScreens
         private void Multi_onClick(object sender, EventArgs e)
         {
             buttons[buttonIndex].BtnState = GameButtonState.Normal;
-            if (ScreenManager.resumable) buttonIndex = 1;
-            else buttonIndex = 0;
+            if (ScreenManager.resumable) buttonIndex = 0;
+            else buttonIndex = 1;
             buttons[buttonIndex].BtnState = GameButtonState.MouseOver;
             // Lock states are refreshed before the stage-select overlay is shown so stage buttons
             // reflect current progress.

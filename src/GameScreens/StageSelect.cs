@@ -106,8 +106,13 @@ namespace Experiment_626.GameScreens
 		private void StageSelect_onClick(object sender, System.EventArgs e)
 		{
 			// The chosen index is saved before the highlight resets to the first stage, so the
-			// level number uses the pressed button, not index 0.
+			// level number uses the pressed button, not index 0. A click passes the clicked
+			// button, the keyboard and gamepad the highlighted one; a locked stage is not played.
 			int temp = buttonIndex;
+			for (int i = 0; i < stagePerChap; i++)
+				if (buttons[chapterIndex, i] == sender) temp = i;
+			buttons[chapterIndex, temp].BtnState = GameButtonState.Normal;
+			if (buttons[chapterIndex, temp].locked) return;
             buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.Normal;
 			buttonIndex = 0;
 		

@@ -147,9 +147,6 @@ namespace Experiment_626.GameScreens
         {
             ScreenManager.CurrentScreen.ResetPassive();
 
-            // The level's score is added to the running total only when moving on. Replay and Menu
-            // leave PlayerScore unchanged.
-            ScreenManager.Player1.PlayerScore += ScreenManager.Player1.TempScore;
             ScreenManager.RestoreBGMVolume();
             if (ScreenManager.onBGM) ScreenManager.PlayBGM();
             // A stage won before did not advance CurrentLevel in DoWin, so it is advanced here to
