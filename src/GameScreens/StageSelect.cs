@@ -199,6 +199,7 @@ namespace Experiment_626.GameScreens
 			buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.Normal;
 			buttonIndex = 0;
 			chapterIndex = 0;
+			setButtonsPosition();
 			buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.MouseOver;
             if (ScreenManager.onBGM) ScreenManager.PlayBGM(2);
             ScreenManager.SpecialScreenState = SpecialScreen.Menu;
