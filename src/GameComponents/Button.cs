@@ -294,7 +294,8 @@ namespace Experiment_626.GameComponents
                     btnState = GameButtonState.Pressed;
 
                     // raise the button event
-                    onClick(this, EventArgs.Empty);
+                    if (onClick != null)
+                        onClick(this, EventArgs.Empty);
                 }
             }
         }

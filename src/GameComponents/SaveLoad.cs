@@ -24,7 +24,7 @@ namespace Experiment_626.GameComponents
             try
             {
                 IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForDomain();
-                IsolatedStorageFileStream isfs = isf.OpenFile(fileName, FileMode.Create);
+                using IsolatedStorageFileStream isfs = isf.OpenFile(fileName, FileMode.Create);
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
 
                 // Disposing the XmlWriter flushes the XML before the stream is closed.

@@ -146,7 +146,8 @@ namespace Experiment_626.GameComponents
                 {
                     // Pressed is never reset in this class; the owner has to set the state back.
                     btnState = GameButtonState.Pressed;
-                    Click(this, EventArgs.Empty);
+                    if (Click != null)
+                        Click(this, EventArgs.Empty);
                 }
             }
         }

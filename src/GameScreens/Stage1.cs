@@ -123,7 +123,7 @@ namespace Experiment_626.GameScreens
             point1 = fixtureA.Body.WorldCenter;
             point2 = fixtureB.Body.WorldCenter;
             // Score grows as the horizontal offset between the two centres shrinks, in simulation
-            // units. With an offset of 0.5, 100 / 0.5 gives 200; with 0.04, 60 / 0.04 gives 1500;
+            // units. With an offset of 0.5, 60 / 0.5 gives 120; with 0.04, 60 / 0.04 gives 1500;
             // under 0.01 the fixed goalScore + 1000 gives 5000.
             if (Math.Abs(point1.X - point2.X) < .01)
             {
@@ -136,7 +136,7 @@ namespace Experiment_626.GameScreens
                     scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 }
                 else
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
             }
             ScreenManager.Player1.TempScore += scoreRatio;
             // The joint keeps the distance the centres had at contact, so the scoop stays where it

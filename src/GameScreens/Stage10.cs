@@ -134,7 +134,7 @@ namespace Experiment_626.GameScreens
                 else if (System.Math.Abs(point1.X - point2.X) < .05)
                     scoreRatio = (int)(60 / System.Math.Abs(point1.X - point2.X));
                 else
-                    scoreRatio = (int)(100 / System.Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / System.Math.Abs(point1.X - point2.X));
                 
                 ScreenManager.Player1.TempScore = ScreenManager.Player1.TempScore + scoreRatio;
                 temporary.Length = Vector2.Distance(point1, point2);

@@ -72,8 +72,7 @@ namespace Experiment_626.GameScreens
             screenCenter = new Vector2(Game.GraphicsDevice.Viewport.Width / 2f, Game.GraphicsDevice.Viewport.Height / 2f);
 
             updateCount = 0;
-            // Tracks the scoops not yet landed. The oldest one is at index scoops.Count -
-            // untouchedScoops.
+            // Tracks the scoops not yet landed.
             untouchedScoops = 1;
 
 
@@ -114,7 +113,7 @@ namespace Experiment_626.GameScreens
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
             ScreenManager.PlayEffectSound(2);
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
 
             // If the scoop hits the floor, the stage is lost.
@@ -125,8 +124,8 @@ namespace Experiment_626.GameScreens
             else if (fixtureB.CollisionCategories != Category.Cat4)
             {
                 // Landed scoops switch to a handler that checks only for floor or mud contact.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
                 untouchedScoops--;
 
                 // Create the distance joint between the two scoops.
@@ -136,7 +135,7 @@ namespace Experiment_626.GameScreens
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
 
-                // dx is in sim units. dx 0.02 scores 3000, dx 0.5 scores 200, and under 0.01
+                // dx is in sim units. dx 0.02 scores 3000, dx 0.5 scores 120, and under 0.01
                 // scores goalScore + 1000.
                 if (Math.Abs(point1.X - point2.X) < 0.01)
                 {
@@ -148,7 +147,7 @@ namespace Experiment_626.GameScreens
                 }
                 else
                 {
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 }
 
                 ScreenManager.Player1.TempScore += scoreRatio;

@@ -135,14 +135,14 @@ namespace Experiment_626.GameScreens
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
                 // Score falls with horizontal offset in sim units: 0.02 gives 60 / 0.02 = 3000,
-                // 0.1 gives 100 / 0.1 = 1000; 0.05 to 0.0999 gives 1000 to 2000 while 0.04 gives
-                // 1500, so the curve is not monotonic.
+                // 0.1 gives 60 / 0.1 = 600; both sides of 0.05 use 60, so a landing further off
+                // never scores more than a closer one.
                 if (Math.Abs(point1.X - point2.X) < 0.01)
                     scoreRatio = goalScore + 1000;
                 else if (Math.Abs(point1.X - point2.X) < 0.05)
                     scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 else
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 ScreenManager.Player1.TempScore += scoreRatio;
                 joint.Length = Vector2.Distance(point1, point2);
                 world.AddJoint(joint);

@@ -137,8 +137,8 @@ namespace Experiment_626.GameScreens
             screenCenter = new Vector2(Game.GraphicsDevice.Viewport.Width / 2f, Game.GraphicsDevice.Viewport.Height / 2f);
 
             updateCount = 0;
-            // untouchedScoops counts scoops still falling, taken from the end of the list.
-            // scoops[Count - untouchedScoops] is the oldest scoop that has not landed yet.
+            // untouchedScoops counts scoops still falling; the landing handler acts on the scoop
+            // that touched, whichever it is.
             untouchedScoops = 1;
             scoops = new List<Scoop>();
             scoops.Add(new Scoop(ref world, ConvertUnits.ToSimUnits(screenCenter)));
@@ -182,7 +182,7 @@ namespace Experiment_626.GameScreens
             ScreenManager.PlayEffectSound(2);
             // The sound and particles play on every contact this handler sees, including floor and
             // Cat4 contacts.
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
             // A floor contact loses. A Cat4 contact is ignored and keeps this handler attached.
             // Any other contact counts as the landing.
@@ -194,8 +194,8 @@ namespace Experiment_626.GameScreens
             {
                 // The handlers are swapped so a scoop is scored only once. After that, its
                 // contacts only check for the floor.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
                 untouchedScoops--;
                 // The joint holds the scoop at its present centre-to-centre distance from what it
                 // hit. The length is set below, before the joint is added.
@@ -206,7 +206,7 @@ namespace Experiment_626.GameScreens
                 point2 = fixtureB.Body.WorldCenter;
 
                 // Worked scores: an offset of 0.005 gives 7000, 0.03 gives 60/0.03 = 2000, and 0.2
-                // gives 100/0.2 = 500. Just past 0.05 the score is about 2000.
+                // gives 60/0.2 = 300. Just past 0.05 the score is just under 1200.
                 if (Math.Abs(point1.X - point2.X) < 0.01)
                 {
                     scoreRatio = goalScore + 1000;
@@ -217,7 +217,7 @@ namespace Experiment_626.GameScreens
                 }
                 else
                 {
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 }
 
                 ScreenManager.Player1.TempScore += scoreRatio;

@@ -26,8 +26,8 @@ namespace Experiment_626.GameScreens
         Vector2 screenCenter, point1, point2;
 
         /// <summary>
-        /// untouchedScoops counts spawned scoops that have not yet touched the stack. scoops[Count
-        /// - untouchedScoops] is therefore the oldest scoop still falling.
+        /// untouchedScoops counts spawned scoops that have not yet touched the stack, in whatever
+        /// order they land.
         /// </summary>
         int scoreRatio, updateCount, maxCount, untouchedScoops;
 
@@ -107,23 +107,22 @@ namespace Experiment_626.GameScreens
         }
 
         /// <summary>
-        /// Runs the first time the oldest falling scoop touches something. Touching the floor
+        /// Runs the first time a falling scoop touches something. Touching the floor
         /// loses. Cat4 contacts are ignored and the handler stays attached. Any other contact glues
         /// the scoop in place with a joint, scores the landing and swaps in the floor-only handler.
         /// </summary>
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
             ScreenManager.PlayEffectSound(2);
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
             if (fixtureB.CollisionCategories == Category.Cat1)
                 DoLose(LoseReason.TouchFloor);
             else if (fixtureB.CollisionCategories != Category.Cat4)
             {
-                // The index must be read before untouchedScoops is decremented, or it would
-                // address the next falling scoop.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= scoopBody_OnCollision;
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += scoopBodyCollided_OnCollision;
+                // fixtureA belongs to the scoop that touched, so that scoop is the one that lands.
+                fixtureA.Body.OnCollision -= scoopBody_OnCollision;
+                fixtureA.Body.OnCollision += scoopBodyCollided_OnCollision;
                 untouchedScoops--;
                 // The joint length is the distance between the body centres at contact, so the
                 // scoop stays fixed at the spot where it landed.
@@ -134,13 +133,13 @@ namespace Experiment_626.GameScreens
                 point2 = fixtureB.Body.WorldCenter;
 
                 // Score falls with the horizontal offset dx in sim units. Under 0.01 scores
-                // goalScore + 1000. dx = 0.02 gives 60/0.02 = 3000. dx = 0.1 gives 100/0.1 = 1000.
+                // goalScore + 1000. dx = 0.02 gives 60/0.02 = 3000. dx = 0.1 gives 60/0.1 = 600.
                 if (Math.Abs(point1.X - point2.X) < .01)
                     scoreRatio = goalScore + 1000;
                 else if (Math.Abs(point1.X - point2.X) < .05)
                     scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 else
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
 
                 ScreenManager.Player1.TempScore = ScreenManager.Player1.TempScore + scoreRatio;
                 temporary.Length = Vector2.Distance(point1, point2);

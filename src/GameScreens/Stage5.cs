@@ -79,9 +79,8 @@ namespace Experiment_626.GameScreens
             screenCenter = new Vector2(Game.GraphicsDevice.Viewport.Width / 2f, Game.GraphicsDevice.Viewport.Height / 2f);
             
             updateCount = 0;
-            // Counts scoops that have not yet landed on the stack. The newest untouched one sits
-            // at scoops[scoops.Count - untouchedScoops]. It starts at 1 for the scoop added just
-            // below.
+            // Counts scoops that have not yet landed on the stack. It starts at 1 for the scoop
+            // added just below.
             untouchedScoops = 1;
 
             scoops = new List<Scoop>();
@@ -132,9 +131,8 @@ namespace Experiment_626.GameScreens
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
             ScreenManager.PlayEffectSound(2);
-            // The effect is placed at the oldest scoop that has not landed, not at the fixture
-            // that collided.
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            // The effect is placed at the scoop that collided.
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
 
             // If the scoop hits the floor, the stage is lost.
@@ -150,8 +148,8 @@ namespace Experiment_626.GameScreens
             {
                 // After landing the scoop only checks for floor or rock contact. This stops it
                 // from being joined and scored again.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
                 untouchedScoops--;
 
                 // Create the distance joint between the two scoops.
@@ -162,7 +160,7 @@ namespace Experiment_626.GameScreens
                 point2 = fixtureB.Body.WorldCenter;
 
                 // Score grows as horizontal misalignment shrinks, with dx in sim units. dx 0.02
-                // gives 60/0.02 = 3000. dx 0.1 gives 100/0.1 = 1000. dx 1 gives 100.
+                // gives 60/0.02 = 3000. dx 0.1 gives 60/0.1 = 600. dx 1 gives 60.
                 if (Math.Abs(point1.X - point2.X) < 0.01)
                 {
                     scoreRatio = goalScore + 1000;
@@ -173,7 +171,7 @@ namespace Experiment_626.GameScreens
                 }
                 else
                 {
-                    scoreRatio = (int)(100 / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
                 }
 
                 ScreenManager.Player1.TempScore += scoreRatio;

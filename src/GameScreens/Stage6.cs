@@ -89,8 +89,7 @@ namespace Experiment_626.GameScreens
 
             updateCount = 0;
 
-            // Matches the single scoop added below. scoops[Count - untouchedScoops] always
-            // addresses the oldest scoop that has not yet landed.
+            // Matches the single scoop added below; it counts the scoops that have not yet landed.
             untouchedScoops = 1;
 
             scoops = new List<Scoop>();
@@ -154,7 +153,7 @@ namespace Experiment_626.GameScreens
             ScreenManager.PlayEffectSound(2);
             // The effect plays on every contact of an untouched scoop, including the ones ignored
             // below.
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
             if (fixtureB.CollisionCategories == Category.Cat1)
             {
@@ -166,10 +165,10 @@ namespace Experiment_626.GameScreens
             }
             else if (fixtureB.CollisionCategories != Category.Cat4)
             {
-                // After landing, the scoop only checks for floor or rock contacts. Decrementing
-                // untouchedScoops moves the index on to the next falling scoop.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= scoopBody_OnCollision;
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += scoopBodyCollided_OnCollision;
+                // After landing, the scoop only checks for floor or rock contacts, and one scoop
+                // fewer is still falling.
+                fixtureA.Body.OnCollision -= scoopBody_OnCollision;
+                fixtureA.Body.OnCollision += scoopBodyCollided_OnCollision;
                 untouchedScoops--;
 
                 DistanceJoint joint = new DistanceJoint(fixtureA.Body, fixtureB.Body,
@@ -180,8 +179,8 @@ namespace Experiment_626.GameScreens
                 point2 = fixtureB.Body.WorldCenter;
 
                 // Score by horizontal offset dx in sim units. For dx 0.005 the score is goalScore
-                // + 1000 = 11000. For dx 0.02 it is 60 / 0.02 = 3000. For dx 0.1 it is 100 / 0.1 =
-                // 1000.
+                // + 1000 = 11000. For dx 0.02 it is 60 / 0.02 = 3000. For dx 0.1 it is 60 / 0.1 =
+                // 600.
                 if (Math.Abs(point1.X - point2.X) < 0.01)
                 {
                     scoreRatio = goalScore + 1000;
@@ -192,7 +191,7 @@ namespace Experiment_626.GameScreens
                 }
                 else
                 {
-                    scoreRatio = (int)(100f / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60f / Math.Abs(point1.X - point2.X));
                 }
                 ScreenManager.Player1.TempScore += scoreRatio;
 
@@ -270,8 +269,7 @@ namespace Experiment_626.GameScreens
                             else
                             {
                                 updateCount = 0;
-                                // This is incremented before Add, so the index Count -
-                                // untouchedScoops still points at the same oldest falling scoop.
+                                // The new scoop counts as falling until it lands.
                                 untouchedScoops++;
                                 scoops.Add(new Scoop(ref world,
                                   ConvertUnits.ToSimUnits(screenCenter)));

@@ -77,8 +77,8 @@ namespace Experiment_626.GameScreens
             screenCenter = new Vector2(Game.GraphicsDevice.Viewport.Width / 2f, Game.GraphicsDevice.Viewport.Height / 2f);
 
             updateCount = 0;
-            // untouchedScoops counts scoops that have not landed yet, so the newest
-            // landing-watcher sits at scoops[Count - untouchedScoops].
+            // untouchedScoops counts scoops that have not landed yet; each still watches for its
+            // own landing.
             untouchedScoops = 1;
             
             #region Making Scoop
@@ -122,7 +122,7 @@ namespace Experiment_626.GameScreens
         {
             ScreenManager.PlayEffectSound(2);
             ScreenManager.PEngine.EmitterLocation =
-                    ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+                    ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
 
             if (fixtureB.CollisionCategories == Category.Cat1)
@@ -135,9 +135,9 @@ namespace Experiment_626.GameScreens
             {
                 // Swapping handlers means each scoop scores and joins the stack only once. After
                 // that it only checks for the floor.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
 
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
 
                 untouchedScoops -= 1;
 
@@ -163,7 +163,7 @@ namespace Experiment_626.GameScreens
                 // Normal computation
                 else
                 {
-                    scoreRatio = (int)(100 / (Math.Abs(point1.X - point2.X)));
+                    scoreRatio = (int)(60 / (Math.Abs(point1.X - point2.X)));
                 }
                 ScreenManager.Player1.TempScore = ScreenManager.Player1.TempScore + scoreRatio;
 

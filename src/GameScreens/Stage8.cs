@@ -80,8 +80,8 @@ namespace Experiment_626.GameScreens
 
             updateCount = 0;
             // Only one scoop exists at this point and it has not touched anything yet. The
-            // collision handler indexes scoops[Count - untouchedScoops], so this value has to
-            // match the scoops that are still falling.
+            // stage is decided when this count of scoops still falling is back to 0, so it has
+            // to match them.
             untouchedScoops = 1;
 
             #region Making Scoop
@@ -128,7 +128,7 @@ namespace Experiment_626.GameScreens
         {
             ScreenManager.PlayEffectSound(2);
             ScreenManager.PEngine.EmitterLocation =
-                    ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+                    ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
 
             // fixtureB is taken to be the other body. Touching the floor loses the stage whether
@@ -143,10 +143,10 @@ namespace Experiment_626.GameScreens
             {
                 // The handler is swapped before anything else, so a scoop can land only once.
                 // After that it only watches for the floor.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
 
 
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
                 untouchedScoops -= 1;
 
                 // Connects the two bodies to make Scoop Ice cream.
@@ -168,7 +168,7 @@ namespace Experiment_626.GameScreens
                 // Normal computation
                 else
                 {
-                    scoreRatio = (int)(100 / (Math.Abs(point1.X - point2.X)));
+                    scoreRatio = (int)(60 / (Math.Abs(point1.X - point2.X)));
                 }
 
 

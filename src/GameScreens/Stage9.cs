@@ -134,10 +134,9 @@ namespace Experiment_626.GameScreens
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
             ScreenManager.PlayEffectSound(2);
-            // scoops.Count - untouchedScoops is the oldest scoop still falling. This assumes the
-            // scoop that fired the event is that one, so scoops must land in the order they were
-            // added.
-            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - untouchedScoops].scoopBody.Position);
+            // fixtureA belongs to the scoop that fired the event, whatever order the scoops land
+            // in.
+            ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
 
             if (fixtureB.CollisionCategories == Category.Cat1)
@@ -156,9 +155,8 @@ namespace Experiment_626.GameScreens
             {
                 // Swap handlers so a scoop is scored and jointed only on its first landing. After
                 // that, its contacts only check for the floor and rocks.
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
-                scoops[scoops.Count - untouchedScoops].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
-                // Decrement only after the two lines above, because they use the current index.
+                fixtureA.Body.OnCollision -= new OnCollisionEventHandler(scoopBody_OnCollision);
+                fixtureA.Body.OnCollision += new OnCollisionEventHandler(scoopBodyCollided_OnCollision);
                 untouchedScoops--;
 
                 DistanceJoint dj = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
@@ -168,7 +166,7 @@ namespace Experiment_626.GameScreens
                 point2 = fixtureB.Body.WorldCenter;
 
                 // The score grows as the horizontal offset between the two centres shrinks. For
-                // example, 0.5 scores 100/0.5 = 200, 0.1 scores 1000, and 0.04 scores 60/0.04 =
+                // example, 0.5 scores 60/0.5 = 120, 0.1 scores 600, and 0.04 scores 60/0.04 =
                 // 1500. Below 0.01 the score is capped at goalScore + 1000 = 10000, which also
                 // avoids dividing by a value near zero.
                 if (Math.Abs(point1.X - point2.X) < 0.01f)
@@ -184,7 +182,7 @@ namespace Experiment_626.GameScreens
                 }
                 else
                 {
-                    scoreRatio = (int)(100f / Math.Abs(point1.X - point2.X));
+                    scoreRatio = (int)(60f / Math.Abs(point1.X - point2.X));
                 }
 
                 ScreenManager.Player1.TempScore += scoreRatio;
@@ -265,8 +263,7 @@ namespace Experiment_626.GameScreens
                     else
                     {
                         updateCount = 0;
-                        // Count the new scoop as falling before it is added, so the index used in
-                        // the collision handler points at it.
+                        // The new scoop counts as falling until it lands.
                         untouchedScoops++;
                         scoops.Add(new Scoop(ref world, ConvertUnits.ToSimUnits(screenCenter.X)));
                         scoops[scoops.Count - 1].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBody_OnCollision);

@@ -319,18 +319,19 @@ namespace Experiment_626.GameScreens
             {
 				buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.Normal;
 				buttonIndex = 0;
+                // A slide covers the chapters' spacing, the viewport width the layout was made
+                // with; the last step is cut short to end on it. 1920 / 40 = 48 frames per slide.
+                int chapterWidth = (int)(buttons[1, 0].ButtonPosition.X - buttons[0, 0].ButtonPosition.X);
+                int step = System.Math.Min(transitionSpeed, chapterWidth - movedPosition);
                 if (isLeft)
                 {
                     for (int i = 0; i < totalChap; i++)
                         for (int j = 0; j < stagePerChap; j++)
                             buttons[i, j].setPosition(buttons[i, j].ButtonPosition - 
-                        new Vector2(transitionSpeed, 0));
+                        new Vector2(step, 0));
                     
-                    movedPosition += transitionSpeed;
-                    // 1920 is a fixed slide distance, while the layout spaces chapters by the
-                    // viewport width; they match only on a 1920-wide viewport. 1920 / 40 = 48
-                    // frames per slide.
-                    if (movedPosition >= 1920) 
+                    movedPosition += step;
+                    if (movedPosition >= chapterWidth) 
                     {
                         movedPosition = 0;
                         chapterIndex++;
@@ -341,10 +342,10 @@ namespace Experiment_626.GameScreens
                     for (int i = 0; i < totalChap; i++)
                         for (int j = 0; j < stagePerChap; j++)
                             buttons[i, j].setPosition(buttons[i, j].ButtonPosition + 
-                        new Vector2(transitionSpeed, 0));
+                        new Vector2(step, 0));
                     
-                    movedPosition += transitionSpeed;
-                    if (movedPosition >= 1920) 
+                    movedPosition += step;
+                    if (movedPosition >= chapterWidth) 
                     {
                         movedPosition = 0;
                         chapterIndex--;

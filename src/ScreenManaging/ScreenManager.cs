@@ -268,11 +268,15 @@ namespace Experiment_626.ScreenManaging
             switch ( type )
             {
                 case 0: //winSound
+                    if ( soundEffectInstance != null )
+                        soundEffectInstance.Dispose();
                     soundEffectInstance = winSound.CreateInstance();
                     soundEffectInstance.Volume = 0.3f;
                     soundEffectInstance.Play();
                     break;
                 case 1: //loseSound
+                    if ( soundEffectInstance != null )
+                        soundEffectInstance.Dispose();
                     soundEffectInstance = loseSound.CreateInstance();
                     soundEffectInstance.Volume = 0.3f;
                     soundEffectInstance.Play();
@@ -290,7 +294,10 @@ namespace Experiment_626.ScreenManaging
             int selected;
             Random r = new Random();
             if ( bgmInstance != null )
+            {
                 bgmInstance.Stop();
+                bgmInstance.Dispose();
+            }
 
             selected = r.Next( bgm.Count );
             // Rerolls until the track differs from the current one. This needs at least two
@@ -315,7 +322,10 @@ namespace Experiment_626.ScreenManaging
         public void PlayBGM( int index )
         {
             if ( bgmInstance != null )
+            {
                 bgmInstance.Stop();
+                bgmInstance.Dispose();
+            }
 
             bgmInstance = bgm.ElementAt( index ).CreateInstance();
             bgmInstance.Volume = bgmVolume;
@@ -572,13 +582,13 @@ namespace Experiment_626.ScreenManaging
             {
                 alpha += 0.01f;
                 spriteBatch.Draw( dimTexture,
-                                   new Rectangle( viewport.Width / 2 - i / 2, viewport.Width / 2 - i / 2, i, i ), Color.Black * alpha );
+                                   new Rectangle( viewport.Width / 2 - i / 2, viewport.Height / 2 - i / 2, i, i ), Color.Black * alpha );
             }
             for ( int i = viewport.Width; i > 0; i -= 100 )
             {
                 alpha -= 0.01f;
                 spriteBatch.Draw( dimTexture,
-                                   new Rectangle( viewport.Width / 2 - i / 2, viewport.Width / 2 - i / 2, i, i ), Color.Black * alpha );
+                                   new Rectangle( viewport.Width / 2 - i / 2, viewport.Height / 2 - i / 2, i, i ), Color.Black * alpha );
             }
             spriteBatch.End();
 
