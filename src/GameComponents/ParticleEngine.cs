@@ -14,20 +14,20 @@ namespace Experiment_626.GameComponents
         public Vector2 EmitterLocation { get; set; }
         private List<Particle> particles;
         private List<Texture2D> textures;
-        private float lt;
-        float temp;
+        private float burstLength;
+        float burstTimeLeft;
 
         /// <summary>
-        /// lt is the burst length. Update takes 0.1 off it per call, so lt = 1 gives about ten
-        /// emitting updates.
+        /// Update takes 0.1 off the burst per call, so burstLength = 1 gives about ten emitting
+        /// updates.
         /// </summary>
-        public ParticleEngine( List<Texture2D> textures, Vector2 location, float lt )
+        public ParticleEngine( List<Texture2D> textures, Vector2 location, float burstLength )
         {
             EmitterLocation = location;
             this.textures = textures;
             this.particles = new List<Particle>();
-            this.lt = lt;
-            temp = 0;
+            this.burstLength = burstLength;
+            burstTimeLeft = 0;
             random = new System.Random();
         }
 
@@ -36,7 +36,7 @@ namespace Experiment_626.GameComponents
             int total = 10;
             // Once the burst has run out, emission stops, but existing particles still live out
             // their TTL.
-            if ( temp > 0 )
+            if ( burstTimeLeft > 0 )
                 for ( int i = 0; i < total; i++ )
                 {
                     particles.Add( GenerateNewParticle() );
@@ -52,12 +52,12 @@ namespace Experiment_626.GameComponents
                     particle--;
                 }
             }
-            temp -= 0.1f;
+            burstTimeLeft -= 0.1f;
         }
 
         public void DoParticle()
         {
-            temp = lt;
+            burstTimeLeft = burstLength;
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Experiment_626.GameComponents
         /// </summary>
         public void RemoveAllParticle()
         {
-            temp = 0;
+            burstTimeLeft = 0;
         }
 
         private Particle GenerateNewParticle()

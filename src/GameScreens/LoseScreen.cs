@@ -160,8 +160,8 @@ namespace Experiment_626.GameScreens
             // The title string is centred horizontally at y = 200.
             ScreenManager.FontEffect.Draw(sb, 
                 new Vector2(Game.GraphicsDevice.Viewport.Width / 2 -
-                ScreenManager.BigFont.MeasureString(ScreenManager.inputString).X / 2,200),
-                ScreenManager.BigFont, 2, Color.Orange, Color.Black, 1f, 1f, ScreenManager.inputString);
+                ScreenManager.BigFont.MeasureString(ScreenManager.loseMessage).X / 2,200),
+                ScreenManager.BigFont, 2, Color.Orange, Color.Black, 1f, 1f, ScreenManager.loseMessage);
 
             // Labels are right-aligned to the width of "Total Score", the longest label, ending 10
             // px left of centre. Values start 10 px right of centre.

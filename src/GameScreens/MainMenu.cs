@@ -43,7 +43,7 @@ namespace Experiment_626.GameScreens
             // Resume sits 50 pixels in from the right edge; every later button is stacked below
             // the one before it.
             buttons[0].setPosition(Game.GraphicsDevice.Viewport.Width - buttons[0].ButtonWidth - 50, 100);
-            buttons[0].onClick += Challenge_onClick;
+            buttons[0].onClick += Resume_onClick;
             // Without a resumable game the Resume button stays visible but disabled, and its click
             // handler ignores clicks.
             if (!ScreenManager.resumable) buttons[0].disabled = true;
@@ -65,7 +65,7 @@ namespace Experiment_626.GameScreens
                                             ScreenManager.GameTextures["IconMultiAfter"],
                                             0, 0, 0.675f, 0.675f, ScreenManager.DefaultFont, "Select Stage"));
             buttons[2].setPosition(Convert.ToInt16(buttons[1].ButtonPosition.X), Convert.ToInt16(buttons[1].ButtonPosition.Y + buttons[1].ButtonHeight + 40));
-            buttons[2].onClick += Multi_onClick;
+            buttons[2].onClick += SelectStage_onClick;
 
             buttons.Add(new Button(ScreenManager.Input, ScreenManager.GameTextures["Button"],
                                             ScreenManager.GameTextures["ButtonShadow"],
@@ -120,7 +120,7 @@ namespace Experiment_626.GameScreens
         /// Resumes at the stage named "Stage " plus LevelCompleted, so LevelCompleted must match a
         /// registered stage number.
         /// </summary>
-        private void Challenge_onClick(object sender, EventArgs e)
+        private void Resume_onClick(object sender, EventArgs e)
         {
             // The keyboard path calls this handler directly, so the disabled check is repeated
             // here.
@@ -137,7 +137,7 @@ namespace Experiment_626.GameScreens
             }
         }
 
-        private void Multi_onClick(object sender, EventArgs e)
+        private void SelectStage_onClick(object sender, EventArgs e)
         {
             buttons[buttonIndex].BtnState = GameButtonState.Normal;
             if (ScreenManager.resumable) buttonIndex = 0;
@@ -203,10 +203,10 @@ namespace Experiment_626.GameScreens
                         New_onClick(buttons[buttonIndex], EventArgs.Empty);
                         break;
                     case 0:
-                        Challenge_onClick(buttons[buttonIndex], EventArgs.Empty);
+                        Resume_onClick(buttons[buttonIndex], EventArgs.Empty);
                         break;
                     case 2:
-                        Multi_onClick(buttons[buttonIndex], EventArgs.Empty);
+                        SelectStage_onClick(buttons[buttonIndex], EventArgs.Empty);
                         break;
                     case 3:
                         ToggleBGM_onClick(buttons[buttonIndex], EventArgs.Empty);

@@ -71,8 +71,8 @@ namespace Experiment_626.GameScreens
             this.scoops.Add(new Scoop(ref this.world, ConvertUnits.ToSimUnits(screenCenter)));
 
             // The cone starts 75 pixels above the bottom edge of the viewport.
-            Vector2 talkerStart = ConvertUnits.ToSimUnits(screenCenter.X, (screenCenter.Y * 2)-75);
-            cone = new Cone(content, ref this.world, talkerStart);
+            Vector2 coneSpawn = ConvertUnits.ToSimUnits(screenCenter.X, (screenCenter.Y * 2)-75);
+            cone = new Cone(content, ref this.world, coneSpawn);
 
             edgeBottom = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2),
                                                     ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
@@ -86,12 +86,12 @@ namespace Experiment_626.GameScreens
 
              // The cone slides only along X, within three simulation units either side of its
              // start.
-             FixedPrismaticJoint lips = new FixedPrismaticJoint(cone.coneBody, talkerStart, Vector2.UnitX);
-             lips.LowerLimit = -3;
-             lips.UpperLimit = 3;
-             lips.LimitEnabled = true;
+             FixedPrismaticJoint prismaticJoint = new FixedPrismaticJoint(cone.coneBody, coneSpawn, Vector2.UnitX);
+             prismaticJoint.LowerLimit = -3;
+             prismaticJoint.UpperLimit = 3;
+             prismaticJoint.LimitEnabled = true;
 
-             this.world.AddJoint(lips);
+             this.world.AddJoint(prismaticJoint);
 
              Game.ResetElapsedTime();
              base.LoadContent();

@@ -82,21 +82,21 @@ namespace Experiment_626.GameScreens
             // Unlike Stage4, this cone has no prismatic joint, so gravity acts on it directly and
             // only the floor holds it up.
             cone.coneBody.IgnoreGravity = false;
-            Body temp = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
+            Body floor = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
             // Two 50 px posts, 250 px either side of centre, mark the cone's lane. They are Cat1
             // like the floor, so a scoop hitting a post loses just as a floor hit does.
-            Body temp2 = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X - 250, screenCenter.Y * 2 - 50), ConvertUnits.ToSimUnits(screenCenter.X - 250, screenCenter.Y * 2));
-            Body temp3 = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X + 250, screenCenter.Y * 2 - 50), ConvertUnits.ToSimUnits(screenCenter.X + 250, screenCenter.Y * 2));
+            Body leftPost = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X - 250, screenCenter.Y * 2 - 50), ConvertUnits.ToSimUnits(screenCenter.X - 250, screenCenter.Y * 2));
+            Body rightPost = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X + 250, screenCenter.Y * 2 - 50), ConvertUnits.ToSimUnits(screenCenter.X + 250, screenCenter.Y * 2));
 
-            temp.Restitution = 0f;
-            temp.CollisionCategories = Category.Cat1;
-            temp.Friction = 0f;
-            temp2.Restitution = 0f;
-            temp2.CollisionCategories = Category.Cat1;
-            temp2.Friction = 0f;
-            temp3.Restitution = 0f;
-            temp3.CollisionCategories = Category.Cat1;
-            temp3.Friction = 0f;
+            floor.Restitution = 0f;
+            floor.CollisionCategories = Category.Cat1;
+            floor.Friction = 0f;
+            leftPost.Restitution = 0f;
+            leftPost.CollisionCategories = Category.Cat1;
+            leftPost.Friction = 0f;
+            rightPost.Restitution = 0f;
+            rightPost.CollisionCategories = Category.Cat1;
+            rightPost.Friction = 0f;
 
             scoops[scoops.Count - 1].scoopBody.OnCollision += scoopBody_OnCollision;
 
@@ -121,8 +121,8 @@ namespace Experiment_626.GameScreens
             {
                 scoops[scoops.Count - 1].scoopBody.OnCollision -= scoopBody_OnCollision;
                 scoops[scoops.Count - 1].scoopBody.OnCollision += scoopBodyCollided_OnCollision;
-                DistanceJoint temporary = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
-                temporary.CollideConnected = true;
+                DistanceJoint joint = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
+                joint.CollideConnected = true;
 
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
@@ -137,9 +137,9 @@ namespace Experiment_626.GameScreens
                     scoreRatio = (int)(60 / System.Math.Abs(point1.X - point2.X));
                 
                 ScreenManager.Player1.TempScore = ScreenManager.Player1.TempScore + scoreRatio;
-                temporary.Length = Vector2.Distance(point1, point2);
+                joint.Length = Vector2.Distance(point1, point2);
 
-                world.AddJoint(temporary);
+                world.AddJoint(joint);
                 
                 // The last scoop landing ends the level early, with a win or a loss decided by
                 // score.
@@ -205,9 +205,9 @@ namespace Experiment_626.GameScreens
 
             sb.Draw(Cone.GetTexture(), ConvertUnits.ToDisplayUnits(cone.coneBody.Position), null, Color.White, 0f, cone.ConeOrigin, 1f, SpriteEffects.None, 0f);
 
-            foreach (Scoop cscoops in scoops)
+            foreach (Scoop scoop in scoops)
             {
-                sb.Draw(cscoops.scoopSprite, ConvertUnits.ToDisplayUnits(cscoops.scoopBody.Position), null, Color.White, cscoops.scoopBody.Rotation, cscoops.ScoopOrigin, 1, SpriteEffects.None, 0);
+                sb.Draw(scoop.scoopSprite, ConvertUnits.ToDisplayUnits(scoop.scoopBody.Position), null, Color.White, scoop.scoopBody.Rotation, scoop.ScoopOrigin, 1, SpriteEffects.None, 0);
             }
 
             sb.End();

@@ -129,8 +129,8 @@ namespace Experiment_626.GameScreens
                 untouchedScoops--;
 
                 // Create the distance joint between the two scoops.
-                DistanceJoint dJoint1 = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
-                dJoint1.CollideConnected = true;
+                DistanceJoint joint = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
+                joint.CollideConnected = true;
 
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
@@ -153,10 +153,10 @@ namespace Experiment_626.GameScreens
                 ScreenManager.Player1.TempScore += scoreRatio;
 
                 // Keeps the current distance between the two bodies.
-                dJoint1.Length = Vector2.Distance(point1, point2);
+                joint.Length = Vector2.Distance(point1, point2);
 
                 // Add the joint to the world.
-                world.AddJoint(dJoint1);
+                world.AddJoint(joint);
 
                 // Checked only after every scoop has spawned and the last one has landed. A score
                 // exactly equal to goalScore loses.

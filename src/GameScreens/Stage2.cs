@@ -74,8 +74,8 @@ namespace Experiment_626.GameScreens
             scoops.Add(new Scoop(ref world, ConvertUnits.ToSimUnits(screenCenter)));
 
             // Cone sits 75 px above the bottom edge of the viewport, horizontally centred.
-            Vector2 spoonPos = ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75);
-            cone = new Cone(content, ref world, spoonPos);
+            Vector2 coneSpawn = ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75);
+            cone = new Cone(content, ref world, coneSpawn);
             
             // Floor edge spans the full viewport width along its bottom; Cat1 marks it so scoop
             // handlers can recognise a floor hit.
@@ -90,7 +90,7 @@ namespace Experiment_626.GameScreens
 
             // Locks the cone to horizontal travel, at most 3 sim units (270 px) either side of its
             // start.
-            FixedPrismaticJoint joint = new FixedPrismaticJoint(cone.coneBody, spoonPos, Vector2.UnitX);
+            FixedPrismaticJoint joint = new FixedPrismaticJoint(cone.coneBody, coneSpawn, Vector2.UnitX);
             joint.LowerLimit = -3;
             joint.UpperLimit = 3;
             joint.LimitEnabled = true;
@@ -210,16 +210,16 @@ namespace Experiment_626.GameScreens
                 // Milliseconds to seconds; the physics step follows the real frame time.
                 world.Step((float)gameTime.ElapsedGameTime.TotalMilliseconds * 1.0f * .001f);
 
-                foreach (Joint a in world.JointList)
+                foreach (Joint j in world.JointList)
                 {
-                    if (a is DistanceJoint)
+                    if (j is DistanceJoint)
                     {
                         // Reaction force uses the inverse of the same step time; joints pulled
                         // harder than 375 are removed so the stack can break apart.
-                        if (a.GetReactionForce(1.0f / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 1.0f * .001f)).Length() > 375f)
+                        if (j.GetReactionForce(1.0f / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 1.0f * .001f)).Length() > 375f)
                         {
                             // The joint is removed while JointList is being enumerated.
-                            world.RemoveJoint(a);
+                            world.RemoveJoint(j);
                         }
                     }
                 }
@@ -233,9 +233,9 @@ namespace Experiment_626.GameScreens
             sb.Begin();
             // The cone is drawn without rotation because the track joint keeps it level.
             sb.Draw(Cone.GetTexture(), ConvertUnits.ToDisplayUnits(cone.coneBody.Position), null, Color.White, 0, cone.ConeOrigin, 1f, SpriteEffects.None, 0);
-            foreach (Scoop temp in scoops)
+            foreach (Scoop scoop in scoops)
             {
-                sb.Draw(temp.scoopSprite, ConvertUnits.ToDisplayUnits(temp.scoopBody.Position), null, Color.White, temp.scoopBody.Rotation, temp.ScoopOrigin, 1f, SpriteEffects.None, 0);
+                sb.Draw(scoop.scoopSprite, ConvertUnits.ToDisplayUnits(scoop.scoopBody.Position), null, Color.White, scoop.scoopBody.Rotation, scoop.ScoopOrigin, 1f, SpriteEffects.None, 0);
             }
             sb.End();
             base.Draw(gameTime, sb);

@@ -145,9 +145,8 @@ namespace Experiment_626.GameScreens
 
             // The cone starts at the horizontal centre, 75 pixels above the bottom edge. The same
             // point anchors the prismatic joint.
-            Vector2 dimensions = ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75);
-            //dimensions READ = position
-            cone = new Cone(content, ref world, dimensions);
+            Vector2 coneSpawn = ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75);
+            cone = new Cone(content, ref world, coneSpawn);
 
             // Create floor below
             Body floor = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
@@ -159,7 +158,7 @@ namespace Experiment_626.GameScreens
 
             scoops[scoops.Count - 1].scoopBody.OnCollision += new OnCollisionEventHandler(scoopBody_OnCollision);
 
-            FixedPrismaticJoint joint = new FixedPrismaticJoint(cone.coneBody, dimensions, Vector2.UnitX);
+            FixedPrismaticJoint joint = new FixedPrismaticJoint(cone.coneBody, coneSpawn, Vector2.UnitX);
             // Limits are in sim units: ±3 allows ±270 pixels of travel from the start point.
             joint.LowerLimit = -3;
             joint.UpperLimit = 3;

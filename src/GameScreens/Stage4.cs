@@ -86,21 +86,21 @@ namespace Experiment_626.GameScreens
             cone = new Cone(content, ref world, ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75));
             // Floor edge along the bottom of the viewport. Its Cat1 category is what the collision
             // handlers test to detect a loss.
-            Body temp = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
+            Body floor = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(0, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X * 2, screenCenter.Y * 2));
             
-            temp.Restitution = 0f;
-            temp.CollisionCategories = Category.Cat1;
-            temp.Friction = 0f;
+            floor.Restitution = 0f;
+            floor.CollisionCategories = Category.Cat1;
+            floor.Friction = 0f;
             
             scoops[scoops.Count - 1].scoopBody.OnCollision += scoopBody_OnCollision;
 
             // Keeps the cone on a horizontal line through its start point. The ±3 unit limits
             // allow 270 px of travel each way at 90 px per unit.
-            FixedPrismaticJoint xax = new FixedPrismaticJoint(cone.coneBody, ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75), Vector2.UnitX);
-            xax.LowerLimit = -3;
-            xax.UpperLimit = 3;
-            xax.LimitEnabled = true;
-            world.AddJoint(xax);
+            FixedPrismaticJoint prismaticJoint = new FixedPrismaticJoint(cone.coneBody, ConvertUnits.ToSimUnits(screenCenter.X, screenCenter.Y * 2 - 75), Vector2.UnitX);
+            prismaticJoint.LowerLimit = -3;
+            prismaticJoint.UpperLimit = 3;
+            prismaticJoint.LimitEnabled = true;
+            world.AddJoint(prismaticJoint);
 
             Game.ResetElapsedTime();
             base.LoadContent();
@@ -126,8 +126,8 @@ namespace Experiment_626.GameScreens
                 untouchedScoops--;
                 // The joint length is the distance between the body centres at contact, so the
                 // scoop stays fixed at the spot where it landed.
-                DistanceJoint temporary = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
-                temporary.CollideConnected = true;
+                DistanceJoint joint = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
+                joint.CollideConnected = true;
 
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
@@ -142,9 +142,9 @@ namespace Experiment_626.GameScreens
                     scoreRatio = (int)(60 / Math.Abs(point1.X - point2.X));
 
                 ScreenManager.Player1.TempScore = ScreenManager.Player1.TempScore + scoreRatio;
-                temporary.Length = Vector2.Distance(point1, point2);
+                joint.Length = Vector2.Distance(point1, point2);
 
-                world.AddJoint(temporary);
+                world.AddJoint(joint);
 
                 // The result is decided only after the last scoop has spawned and all of them have
                 // landed.
@@ -204,10 +204,10 @@ namespace Experiment_626.GameScreens
                 // A stacked joint whose reaction force goes above 350 is removed, so a hard hit
                 // can knock a scoop off the stack. The argument is the inverse time step in
                 // seconds.
-                foreach (Joint x in world.JointList)
-                    if (x is DistanceJoint)
-                        if (((DistanceJoint)x).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 350f)
-                            world.RemoveJoint(x);
+                foreach (Joint j in world.JointList)
+                    if (j is DistanceJoint)
+                        if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 350f)
+                            world.RemoveJoint(j);
             }
 
             base.Simulate(gameTime);
@@ -219,9 +219,9 @@ namespace Experiment_626.GameScreens
 
             sb.Draw(Cone.GetTexture(), ConvertUnits.ToDisplayUnits(cone.coneBody.Position), null, Color.White, 0f, cone.ConeOrigin, 1f, SpriteEffects.None, 0f);
 
-            foreach (Scoop cscoops in scoops)
+            foreach (Scoop scoop in scoops)
             {
-                sb.Draw(cscoops.scoopSprite, ConvertUnits.ToDisplayUnits(cscoops.scoopBody.Position), null, Color.White, cscoops.scoopBody.Rotation, cscoops.ScoopOrigin, 1, SpriteEffects.None, 0);
+                sb.Draw(scoop.scoopSprite, ConvertUnits.ToDisplayUnits(scoop.scoopBody.Position), null, Color.White, scoop.scoopBody.Rotation, scoop.ScoopOrigin, 1, SpriteEffects.None, 0);
             }
 
             sb.End();

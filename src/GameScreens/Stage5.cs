@@ -153,8 +153,8 @@ namespace Experiment_626.GameScreens
                 untouchedScoops--;
 
                 // Create the distance joint between the two scoops.
-                DistanceJoint dJoint1 = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
-                dJoint1.CollideConnected = true;
+                DistanceJoint joint = new DistanceJoint(fixtureA.Body, fixtureB.Body, fixtureA.Body.LocalCenter, fixtureB.Body.LocalCenter);
+                joint.CollideConnected = true;
 
                 point1 = fixtureA.Body.WorldCenter;
                 point2 = fixtureB.Body.WorldCenter;
@@ -177,10 +177,10 @@ namespace Experiment_626.GameScreens
                 ScreenManager.Player1.TempScore += scoreRatio;
 
                 // Keeps the current distance between the two bodies.
-                dJoint1.Length = Vector2.Distance(point1, point2);
+                joint.Length = Vector2.Distance(point1, point2);
 
                 // Add the joint to the world.
-                world.AddJoint(dJoint1);
+                world.AddJoint(joint);
 
                 // The result is decided only when all scoops have spawned and the last one has
                 // landed.
@@ -243,10 +243,10 @@ namespace Experiment_626.GameScreens
                 // Once numOfScoops scoops exist nothing more spawns, including pebbles.
                 if (updateCount == maxCount && scoops.Count != numOfScoops)
                 {
-                    Random num = new Random();
+                    Random rand = new Random();
                     // Each spawn slot is a pebble on an even coin flip until numOfPebbles pebbles
                     // exist, then always a scoop.
-                    bool addPebble = num.Next(0, 2) == 0 && pebbles.Count != numOfPebbles;
+                    bool addPebble = rand.Next(0, 2) == 0 && pebbles.Count != numOfPebbles;
                     if (addPebble)
                     {
                         updateCount = 0;

@@ -108,18 +108,18 @@ namespace Experiment_626.GameScreens
 			// The chosen index is saved before the highlight resets to the first stage, so the
 			// level number uses the pressed button, not index 0. A click passes the clicked
 			// button, the keyboard and gamepad the highlighted one; a locked stage is not played.
-			int temp = buttonIndex;
+			int clickedIndex = buttonIndex;
 			for (int i = 0; i < stagePerChap; i++)
-				if (buttons[chapterIndex, i] == sender) temp = i;
-			buttons[chapterIndex, temp].BtnState = GameButtonState.Normal;
-			if (buttons[chapterIndex, temp].locked) return;
+				if (buttons[chapterIndex, i] == sender) clickedIndex = i;
+			buttons[chapterIndex, clickedIndex].BtnState = GameButtonState.Normal;
+			if (buttons[chapterIndex, clickedIndex].locked) return;
             buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.Normal;
 			buttonIndex = 0;
 		
             buttons[chapterIndex, buttonIndex].BtnState = GameButtonState.MouseOver;
 			// Level numbers are 1-based, e.g. chapter 1, index 2 with 8 per chapter gives level
 			// 11; the screen name "Stage 11" must match a registered screen.
-			ScreenManager.Player1.CurrentLevel = chapterIndex * stagePerChap + temp + 1;
+			ScreenManager.Player1.CurrentLevel = chapterIndex * stagePerChap + clickedIndex + 1;
             ScreenManager.StopBGM();
             if (ScreenManager.onBGM) ScreenManager.PlayBGM();
             ScreenManager.SpecialScreenState = SpecialScreen.None;

@@ -38,15 +38,15 @@ namespace Experiment_626.PlayObjects
 
             // Offset in [-2, 2). It is redrawn until it is at least 0.54 from the previous
             // pebble's offset, stored on Scoop, so consecutive pebbles do not stack.
-            float temp = (float)((rand.NextDouble() * 4 - 2));
-            while(Scoop.prevPosition < temp + 0.54f && Scoop.prevPosition > temp - 0.54f)
-                temp = (float)((rand.NextDouble() * 4 - 2));
+            float offset = (float)((rand.NextDouble() * 4 - 2));
+            while(Scoop.prevPosition < offset + 0.54f && Scoop.prevPosition > offset - 0.54f)
+                offset = (float)((rand.NextDouble() * 4 - 2));
             
 
-            Scoop.prevPosition = temp;
+            Scoop.prevPosition = offset;
             // The offset is subtracted from the screen centre X and Y starts at 0, so this
             // position is given to Farseer unconverted.
-            pebbleStartPosition = new Vector2(screenCenter.X - temp, 0);
+            pebbleStartPosition = new Vector2(screenCenter.X - offset, 0);
 
             // 37.5 px square converted to sim units, corner radius .1, 2 segments per corner,
             // density 1.

@@ -280,13 +280,13 @@ namespace Experiment_626.ScreenManaging
             switch (reason)
             {
                 case LoseReason.TouchRock:
-                    manager.inputString = "Don't catch pebbles!";
+                    manager.loseMessage = "Don't catch pebbles!";
                     break;
                 case LoseReason.TouchFloor:
-                    manager.inputString = "Don't let your ice cream fall!";
+                    manager.loseMessage = "Don't let your ice cream fall!";
                     break;
                 case LoseReason.InadequateScore:
-                    manager.inputString = "Try to score higher!";
+                    manager.loseMessage = "Try to score higher!";
                     break;
             }
             ScreenManager.PEngine.RemoveAllParticle();

@@ -56,7 +56,7 @@ namespace Experiment_626.ScreenManaging
         public string fileName = "SaveFile.sav";
         public bool resumable = false;
         public bool onBGM = true;
-        public string inputString { get; set; }
+        public string loseMessage { get; set; }
 
         public ScreenManager( Game game, InputProcessor input )
             : base( game )
@@ -505,8 +505,8 @@ namespace Experiment_626.ScreenManaging
         /// </summary>
         public void SaveFile()
         {
-            string temp = "";
-            SaveLoad.Write<Player>( player1, fileName, ref temp );
+            string errorMsg = "";
+            SaveLoad.Write<Player>( player1, fileName, ref errorMsg );
         }
 
         /// <summary>
@@ -515,10 +515,10 @@ namespace Experiment_626.ScreenManaging
         /// </summary>
         public void LoadFile()
         {
-            string temp = "";
-            if ( SaveLoad.FileExists( fileName, ref temp ) )
+            string errorMsg = "";
+            if ( SaveLoad.FileExists( fileName, ref errorMsg ) )
             {
-                player1 = SaveLoad.Read<Player>( fileName, ref temp );
+                player1 = SaveLoad.Read<Player>( fileName, ref errorMsg );
             }
         }
 
