@@ -106,8 +106,7 @@ namespace Experiment_626.GameComponents
 
         public bool isGamepadConnected(PlayerIndex i)
         {
-            Boolean g = gamePadConnected[(int)i];
-            return g;
+            return gamePadConnected[(int)i];
         }
 
         public bool isButtonDown(Buttons button, PlayerIndex i)

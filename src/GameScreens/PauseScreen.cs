@@ -57,7 +57,7 @@ namespace Experiment_626.GameScreens
             // Each later button is stacked under the previous one with a 60 pixel gap and shares
             // its X, so the order of these blocks decides the layout and buttons[i] must match the
             // switch in Update.
-            buttons[1].setPosition((int)Convert.ToInt16(buttons[0].ButtonPosition.X), Convert.ToInt16(buttons[0].ButtonPosition.Y + buttons[0].ButtonHeight) + 60);
+            buttons[1].setPosition(Convert.ToInt16(buttons[0].ButtonPosition.X), Convert.ToInt16(buttons[0].ButtonPosition.Y + buttons[0].ButtonHeight) + 60);
             buttons[1].onClick += new EventHandler(restartButton_onClick);
 
             buttons.Add(new Button(ScreenManager.Input, ScreenManager.GameTextures["Button"],
@@ -70,7 +70,7 @@ namespace Experiment_626.GameScreens
                                                         0.675f,
                                                         ScreenManager.DefaultFont,
                                                         "Toggle BGM"));
-            buttons[2].setPosition((int)Convert.ToInt16(buttons[1].ButtonPosition.X), Convert.ToInt16(buttons[1].ButtonPosition.Y + buttons[1].ButtonHeight) + 60);
+            buttons[2].setPosition(Convert.ToInt16(buttons[1].ButtonPosition.X), Convert.ToInt16(buttons[1].ButtonPosition.Y + buttons[1].ButtonHeight) + 60);
             buttons[2].onClick += new EventHandler(ToggleBGMButton_onClick);
 
             buttons.Add(new Button(ScreenManager.Input, ScreenManager.GameTextures["Button"],
@@ -83,7 +83,7 @@ namespace Experiment_626.GameScreens
                                                         0.675f,
                                                         ScreenManager.DefaultFont,
                                                         "Main Menu"));
-            buttons[3].setPosition((int)Convert.ToInt16(buttons[2].ButtonPosition.X), Convert.ToInt16(buttons[2].ButtonPosition.Y + buttons[2].ButtonHeight) + 60);
+            buttons[3].setPosition(Convert.ToInt16(buttons[2].ButtonPosition.X), Convert.ToInt16(buttons[2].ButtonPosition.Y + buttons[2].ButtonHeight) + 60);
             buttons[3].onClick += new EventHandler(MenuButton_onClick);
             
             // buttonIndex is not declared in this class, so it comes from TopScreen; the stored

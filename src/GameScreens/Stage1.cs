@@ -213,7 +213,7 @@ namespace Experiment_626.GameScreens
                 // Reaction force is impulse times 1/dt, using the same dt as the step above; a
                 // joint pulled harder than 375 is removed, so a hard knock can break a scoop off
                 // the stack.
-                if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > (375))
+                if (j.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 375)
                     {
                          world.RemoveJoint(j);
                       }

@@ -177,10 +177,10 @@ namespace Experiment_626.GameScreens
                     // Only the left stick steers here, scaled to the same 50 force as the keys.
                     cone.coneBody.ApplyForce(new Vector2((ScreenManager.Input.getLeftThumbstickVector(PlayerIndex.One).X) * 50, 0f));
                 }
-                if (ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.A) || ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.Left))
+                if (ScreenManager.Input.isKeyDown(Keys.A) || ScreenManager.Input.isKeyDown(Keys.Left))
                     cone.coneBody.ApplyForce(new Vector2(-50f, 0f));
 
-                if (ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.D) || ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.Right))
+                if (ScreenManager.Input.isKeyDown(Keys.D) || ScreenManager.Input.isKeyDown(Keys.Right))
                     cone.coneBody.ApplyForce(new Vector2(50f, 0f));
 
                 world.Step((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f);

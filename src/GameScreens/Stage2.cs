@@ -208,7 +208,7 @@ namespace Experiment_626.GameScreens
                         cone.coneBody.ApplyForce(new Vector2(50, 0));
 
                 // Milliseconds to seconds; the physics step follows the real frame time.
-                world.Step((float)gameTime.ElapsedGameTime.TotalMilliseconds * 1.0f * .001f);
+                world.Step((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f);
 
                 foreach (Joint j in world.JointList)
                 {
@@ -216,7 +216,7 @@ namespace Experiment_626.GameScreens
                     {
                         // Reaction force uses the inverse of the same step time; joints pulled
                         // harder than 375 are removed so the stack can break apart.
-                        if (j.GetReactionForce(1.0f / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 1.0f * .001f)).Length() > 375f)
+                        if (j.GetReactionForce(1.0f / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 375f)
                         {
                             // The joint is removed while JointList is being enumerated.
                             world.RemoveJoint(j);

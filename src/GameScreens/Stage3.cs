@@ -301,7 +301,7 @@ namespace Experiment_626.GameScreens
                     {
                         // The reaction force is scaled by the inverse time step. A stacking joint
                         // above 325 is removed, which frees that scoop.
-                        if (((DistanceJoint)joint).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 325)
+                        if (joint.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 325)
                         {
                             world.RemoveJoint(joint);
                         }

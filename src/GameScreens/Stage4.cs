@@ -183,10 +183,10 @@ namespace Experiment_626.GameScreens
                     cone.coneBody.ApplyForce(new Vector2((ScreenManager.Input.getLeftThumbstickVector(PlayerIndex.One).X +
                         ScreenManager.Input.getRightThumbstickVector(PlayerIndex.One).X) * 75, 0f));
                 }
-                if (ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.A) || ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.Left))
+                if (ScreenManager.Input.isKeyDown(Keys.A) || ScreenManager.Input.isKeyDown(Keys.Left))
                     cone.coneBody.ApplyForce(new Vector2(-50f, 0f));
                
-                if (ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.D) || ScreenManager.Input.isKeyDown(Microsoft.Xna.Framework.Input.Keys.Right))
+                if (ScreenManager.Input.isKeyDown(Keys.D) || ScreenManager.Input.isKeyDown(Keys.Right))
                     cone.coneBody.ApplyForce(new Vector2(50f, 0f));
 
                 // Converts milliseconds to seconds for the step.
@@ -206,7 +206,7 @@ namespace Experiment_626.GameScreens
                 // seconds.
                 foreach (Joint j in world.JointList)
                     if (j is DistanceJoint)
-                        if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 350f)
+                        if (j.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 350f)
                             world.RemoveJoint(j);
             }
 

@@ -100,11 +100,11 @@ namespace Experiment_626.GameScreens
 
             // These short walls sit 3.75 sim units either side of centre (337.5 px at ratio 90)
             // and rise 50 px from the floor.
-            Body LeftWall = FarseerPhysics.Factories.BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X - 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X - 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2-50));
+            Body LeftWall = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X - 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X - 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2-50));
             LeftWall.Restitution = 0f;
             LeftWall.Friction = 0;
 
-            Body RightWall = FarseerPhysics.Factories.BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X + 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X + 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2-50));
+            Body RightWall = BodyFactory.CreateEdge(world, ConvertUnits.ToSimUnits(screenCenter.X + 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2), ConvertUnits.ToSimUnits(screenCenter.X + 3.75f * ConvertUnits.DisplayUnitsToSimUnitsRatio, screenCenter.Y * 2-50));
             RightWall.Restitution = 0f;
             RightWall.Friction = 0;
 

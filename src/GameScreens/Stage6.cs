@@ -292,7 +292,7 @@ namespace Experiment_626.GameScreens
                     {
                         // The argument is the inverse of the step time. Any distance joint pulled
                         // harder than 450 is removed, so the stack breaks apart.
-                        if (((DistanceJoint)joint).GetReactionForce((
+                        if (joint.GetReactionForce((
                             1.0f/((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f))).Length() > 450f)
                         {
                             world.RemoveJoint(joint);

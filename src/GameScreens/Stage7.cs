@@ -246,7 +246,7 @@ namespace Experiment_626.GameScreens
                     {
                         // Distance joints carrying more than 375 reaction force at the current
                         // inverse delta time are removed.
-                        if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 375)
+                        if (j.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 375)
                         {
                             world.RemoveJoint(j);
                         }

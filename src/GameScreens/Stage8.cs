@@ -263,7 +263,7 @@ namespace Experiment_626.GameScreens
                         // The reaction force is computed with inverse delta time. Any distance
                         // joint straining past 375 gets removed, which lets a stack break apart
                         // under load.
-                        if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 375)
+                        if (j.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f)).Length() > 375)
                         {
                             world.RemoveJoint(j);
                         }

@@ -253,9 +253,7 @@ namespace Experiment_626.GameScreens
                 if (updateCount == maxCount && scoops.Count != numOfScoops)
                 {
                     Random rand = new Random();
-                    int anotherRand = rand.Next(2);
-
-                    if (anotherRand == 0 && pebbles.Count != numOfPebbles)
+                    if (rand.Next(2) == 0 && pebbles.Count != numOfPebbles)
                     {
                         updateCount = 0;
                         pebbles.Add(new Pebble(content, ref world, ConvertUnits.ToSimUnits(screenCenter)));
@@ -296,7 +294,7 @@ namespace Experiment_626.GameScreens
                     {
                         // Dividing by the step length in seconds turns the joint impulse into a
                         // force. A link whose force goes over 375 breaks.
-                        if (((DistanceJoint)j).GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 375)
+                        if (j.GetReactionForce(1 / ((float)gameTime.ElapsedGameTime.TotalMilliseconds * .001f)).Length() > 375)
                         {
                             world.RemoveJoint(j);
                         }

@@ -221,7 +221,7 @@ namespace Experiment_626.GameScreens
             }
             // Spins at one radian per second of game time. Milliseconds is only the sub-second
             // part of ElapsedGameTime, so a frame of a second or longer adds less than it lasted.
-            starRotation += (float)gameTime.ElapsedGameTime.Milliseconds / 1000f;
+            starRotation += gameTime.ElapsedGameTime.Milliseconds / 1000f;
 
             base.Update(gameTime);
         }

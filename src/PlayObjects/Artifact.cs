@@ -48,7 +48,7 @@ namespace Experiment_626.PlayObjects
                 artifactStartPosition);
             artifactBody.BodyType = BodyType.Dynamic;
             artifactBody.CollidesWith = Category.None;
-            artifactBody.Restitution = 0; ;
+            artifactBody.Restitution = 0;
             artifactBody.OnCollision += new OnCollisionEventHandler(artifactBody_OnCollision);
 
             artifactOrigin = new Vector2(artifactSprite.Width / 2f, artifactSprite.Height / 2f);

@@ -60,7 +60,7 @@ namespace Experiment_626.PlayObjects
 
         public static void InitTexture( ContentManager Content )
         {
-            coneSprite = coneSprite = Content.Load<Texture2D>( "img/ConeBig" );
+            coneSprite = Content.Load<Texture2D>( "img/ConeBig" );
         }
 
         public static Texture2D GetTexture()

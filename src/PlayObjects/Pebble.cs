@@ -18,8 +18,8 @@ namespace Experiment_626.PlayObjects
         private Vector2 pebbleStartPosition;
         private static Texture2D pebbleSprite;
 
-        private FarseerPhysics.Dynamics.Body body;
-        public FarseerPhysics.Dynamics.Body pebbleBody
+        private Body body;
+        public Body pebbleBody
         {
             get { return body; }
             set { body = value; }
@@ -30,7 +30,7 @@ namespace Experiment_626.PlayObjects
             get { return pebbleOrigin; }
         }
 
-        public Pebble(ContentManager Content, ref FarseerPhysics.Dynamics.World world, Vector2 screenCenter)
+        public Pebble(ContentManager Content, ref World world, Vector2 screenCenter)
         {
             // A new Random per pebble is seeded from the clock, so pebbles made in quick
             // succession can draw the same sequence.
@@ -50,9 +50,9 @@ namespace Experiment_626.PlayObjects
 
             // 37.5 px square converted to sim units, corner radius .1, 2 segments per corner,
             // density 1.
-            pebbleBody = FarseerPhysics.Factories.BodyFactory.CreateRoundedRectangle(world, ConvertUnits.ToSimUnits(37.5f), ConvertUnits.ToSimUnits(37.5f), .1f, .1f, 2, 1, pebbleStartPosition);
+            pebbleBody = BodyFactory.CreateRoundedRectangle(world, ConvertUnits.ToSimUnits(37.5f), ConvertUnits.ToSimUnits(37.5f), .1f, .1f, 2, 1, pebbleStartPosition);
             pebbleBody.BodyType = BodyType.Dynamic;
-            pebbleBody.CollisionCategories = FarseerPhysics.Dynamics.Category.Cat5;
+            pebbleBody.CollisionCategories = Category.Cat5;
             pebbleBody.Restitution = 0;
             pebbleBody.Friction = 0.5f;
 

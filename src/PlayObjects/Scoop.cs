@@ -63,7 +63,7 @@ namespace Experiment_626.PlayObjects
             scoopBody.BodyType = BodyType.Dynamic;
             scoopBody.CollisionCategories = Category.Cat3;
             scoopBody.CollidesWith =  Category.All &~ Category.Cat4;
-            scoopBody.Restitution = 0; ;
+            scoopBody.Restitution = 0;
             scoopBody.Friction = .5f;
 
             scoopOrigin = new Vector2(scoopSprite.Width / 2f, scoopSprite.Height / 2f);
@@ -91,7 +91,7 @@ namespace Experiment_626.PlayObjects
             scoopBody.BodyType = BodyType.Dynamic;
             scoopBody.CollisionCategories = Category.Cat3;
             scoopBody.CollidesWith =  Category.All &~ Category.Cat4;
-            scoopBody.Restitution = 0; ;
+            scoopBody.Restitution = 0;
             scoopBody.Friction = .5f;
 
             scoopOrigin = new Vector2(scoopSprite.Width / 2f, scoopSprite.Height / 2f);

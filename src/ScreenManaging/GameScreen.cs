@@ -19,7 +19,7 @@ namespace Experiment_626.ScreenManaging
         ScreenManager manager;
         protected List<Scoop> scoops;
         public float mudPossition;
-        protected FarseerPhysics.Dynamics.World world;
+        protected World world;
         int tempCountDown;
         bool drawn;
         bool active;
