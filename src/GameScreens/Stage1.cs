@@ -100,7 +100,7 @@ namespace Experiment_626.GameScreens
         //============================Event functions
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-             ScreenManager.PlayEffectSound(2);
+             ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - 1].scoopBody.Position);
             ScreenManager.PEngine.DoParticle();
             if (fixtureB.CollisionCategories == Category.Cat1){

@@ -111,7 +111,7 @@ namespace Experiment_626.GameScreens
         /// </summary>
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - 1].scoopBody.Position);
             ScreenManager.PEngine.DoParticle();
 

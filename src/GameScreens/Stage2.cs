@@ -106,7 +106,7 @@ namespace Experiment_626.GameScreens
         /// </summary>
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            ScreenManager.PlayEffectSound(2); // play sound effect
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide); // play sound effect
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(scoops[scoops.Count - 1].scoopBody.Position);
             ScreenManager.PEngine.DoParticle();
             // Floor contact ends the level at once, even for the first scoop.

@@ -178,7 +178,7 @@ namespace Experiment_626.GameScreens
         /// <returns></returns>
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             // The sound and particles play on every contact this handler sees, including floor and
             // Cat4 contacts.
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);

@@ -113,7 +113,7 @@ namespace Experiment_626.GameScreens
         /// </summary>
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();
             if (fixtureB.CollisionCategories == Category.Cat1)

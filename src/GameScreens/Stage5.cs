@@ -130,7 +130,7 @@ namespace Experiment_626.GameScreens
 
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             // The effect is placed at the scoop that collided.
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);
             ScreenManager.PEngine.DoParticle();

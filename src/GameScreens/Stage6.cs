@@ -150,7 +150,7 @@ namespace Experiment_626.GameScreens
 
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             // The effect plays on every contact of an untouched scoop, including the ones ignored
             // below.
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);

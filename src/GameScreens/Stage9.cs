@@ -133,7 +133,7 @@ namespace Experiment_626.GameScreens
 
         protected bool scoopBody_OnCollision(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            ScreenManager.PlayEffectSound(2);
+            ScreenManager.PlayEffectSound((int)soundEffect.Collide);
             // fixtureA belongs to the scoop that fired the event, whatever order the scoops land
             // in.
             ScreenManager.PEngine.EmitterLocation = ConvertUnits.ToDisplayUnits(fixtureA.Body.Position);

@@ -82,8 +82,8 @@ namespace Experiment_626.ScreenManaging
                 resumable = true;
             }
 
-            // Update indexes this list with (int)specialScreen, and Draw hardcodes indexes 0–4 in
-            // this same order. Adding or reordering entries must match the SpecialScreen values.
+            // Update and Draw index this list with the SpecialScreen values, so adding or reordering
+            // entries must match them.
             menuScreens = new List<TopScreen>();
             menuScreens.Add( new MainMenu( game, this ) );
             menuScreens.Add( new PauseScreen( game, this ) );
@@ -267,21 +267,21 @@ namespace Experiment_626.ScreenManaging
         {
             switch ( type )
             {
-                case 0: //winSound
+                case (int)soundEffect.Win:
                     if ( soundEffectInstance != null )
                         soundEffectInstance.Dispose();
                     soundEffectInstance = winSound.CreateInstance();
                     soundEffectInstance.Volume = 0.3f;
                     soundEffectInstance.Play();
                     break;
-                case 1: //loseSound
+                case (int)soundEffect.Lose:
                     if ( soundEffectInstance != null )
                         soundEffectInstance.Dispose();
                     soundEffectInstance = loseSound.CreateInstance();
                     soundEffectInstance.Volume = 0.3f;
                     soundEffectInstance.Play();
                     break;
-                case 2: //collideSound
+                case (int)soundEffect.Collide:
                     collideSound.Play();
                     break;
                 default:
@@ -464,24 +464,24 @@ namespace Experiment_626.ScreenManaging
                     switch ( specialScreen )
                     {
                         case SpecialScreen.Menu:
-                            menuScreens[0].Draw( gameTime, spriteBatch );
+                            menuScreens[(int)SpecialScreen.Menu].Draw( gameTime, spriteBatch );
                             break;
                         case SpecialScreen.Pause:
                             // Pause, Win and Lose darken the game behind them to 70%; Menu and
                             // StageSelect cover it without dimming.
                             dimScreen( 0.7f );
-                            menuScreens[1].Draw( gameTime,spriteBatch );
+                            menuScreens[(int)SpecialScreen.Pause].Draw( gameTime,spriteBatch );
                             break;
                         case SpecialScreen.Win:
                             dimScreen( 0.7f );
-                            menuScreens[2].Draw( gameTime, spriteBatch );
+                            menuScreens[(int)SpecialScreen.Win].Draw( gameTime, spriteBatch );
                             break;
                         case SpecialScreen.Lose:
                             dimScreen( 0.7f );
-                            menuScreens[3].Draw( gameTime, spriteBatch );
+                            menuScreens[(int)SpecialScreen.Lose].Draw( gameTime, spriteBatch );
                             break;
                         case SpecialScreen.StageSelect:
-                            menuScreens[4].Draw( gameTime, spriteBatch );
+                            menuScreens[(int)SpecialScreen.StageSelect].Draw( gameTime, spriteBatch );
                             break;
                     }
             }
@@ -491,13 +491,12 @@ namespace Experiment_626.ScreenManaging
 
         public void CheckLockedStages()
         {
-            StageSelect t = (StageSelect)menuScreens[4];
+            StageSelect t = (StageSelect)menuScreens[(int)SpecialScreen.StageSelect];
 
             t.LoadStages();
-            // Putting the same instance back at index 4 keeps the slot that
-            // SpecialScreen.StageSelect maps to.
-            menuScreens.RemoveAt( 4 );
-            menuScreens.Insert( 4, t );
+            // Putting the same instance back keeps the slot that SpecialScreen.StageSelect maps to.
+            menuScreens.RemoveAt( (int)SpecialScreen.StageSelect );
+            menuScreens.Insert( (int)SpecialScreen.StageSelect, t );
         }
 
         /// <summary>
