@@ -491,12 +491,12 @@ namespace Experiment_626.ScreenManaging
 
         public void CheckLockedStages()
         {
-            StageSelect t = (StageSelect)menuScreens[(int)SpecialScreen.StageSelect];
+            StageSelect stageSelect = (StageSelect)menuScreens[(int)SpecialScreen.StageSelect];
 
-            t.LoadStages();
+            stageSelect.LoadStages();
             // Putting the same instance back keeps the slot that SpecialScreen.StageSelect maps to.
             menuScreens.RemoveAt( (int)SpecialScreen.StageSelect );
-            menuScreens.Insert( (int)SpecialScreen.StageSelect, t );
+            menuScreens.Insert( (int)SpecialScreen.StageSelect, stageSelect );
         }
 
         /// <summary>
